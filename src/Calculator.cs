@@ -42,7 +42,7 @@ namespace WTCP_Calculator2 {
          R3 = 59.6887;
          hi_temp = 40.0;
          low_temp = 20.0;
-         mid_temp = (hi_temp - low_temp) / 2.0;
+         mid_temp = (hi_temp + low_temp) / 2.0;
          A = 1.1279e-3;
          B = 2.3429e-4;
          C = 0.87298e-7;
