@@ -92,14 +92,10 @@ namespace WTCP_Calculator2 {
       }
 
       public Double Temp2Res( Double temp, Double A, Double B, Double C ) {
-         Double result = 0.0;
-         Double temp1 = 0.0;
-         Double temp2 = 0.0;
-         Double constant = ( 1.0 / 3.0 );
-         temp2 = ( A - ( 1.0 / ( temp + KELVIN_OFFSET ) ) ) / C;
-         temp1 = Math.Sqrt( Math.Pow( ( B / ( 3.0 * C ) ), 3.0 ) + ( Math.Pow( temp2, 2.0 ) / 4.0 ) );
-         result = Math.Exp( Math.Pow( ( temp1 - ( temp2 / 2.0 ) ), constant ) - Math.Pow( ( temp1 + ( temp2 / 2.0 ) ), constant ) );
-         return ( result );
+         Double oneThird = 1.0 / 3.0;
+         Double x = ( A - ( 1.0 / ( temp + KELVIN_OFFSET ) ) ) / C;
+         Double y = Math.Sqrt( Math.Pow( ( B / ( 3.0 * C ) ), 3.0 ) + ( Math.Pow( x, 2.0 ) / 4.0 ) );
+         return ( Math.Exp( Math.Pow( ( y - ( x / 2.0 ) ), oneThird ) - Math.Pow( ( y + ( x / 2.0 ) ), oneThird ) ) );
       }
 
       public Boolean CalcR1() {
