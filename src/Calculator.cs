@@ -136,8 +136,8 @@ namespace WTCP_Calculator2 {
          return ( true );
       }
 
-      public Boolean GetDoubleValueInRange( Double min, Double max, Double intValue, string src, out Double result ) {
-         result = intValue;
+      public Boolean GetDoubleValueInRange( Double min, Double max, Double initialValue, string src, out Double result ) {
+         result = initialValue;
          if ( !Double.TryParse( src, out result ) ) {
             return ( false );
          }
