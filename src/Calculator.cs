@@ -129,8 +129,8 @@ namespace WTCP_Calculator2 {
          gain = 2 * ( ( R3 / R_mid_temp ) );
       }
 
-      public bool IsDouble( string Src, out Double result ) {
-         if ( !Double.TryParse( Src, out result ) ) {
+      public Boolean IsDouble( string src, out Double result ) {
+         if ( !Double.TryParse( src, out result ) ) {
             return ( false );
          }
          return ( true );
