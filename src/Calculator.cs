@@ -126,7 +126,7 @@ namespace WTCP_Calculator2 {
          V_Vlim = ( Vlim / 5.0 );
       }
       public void CalcGain() {
-         gain = 2 * ( ( R3 / R_mid_temp ) );
+         gain = 2 * ( R3 / R_mid_temp );
       }
 
       public Boolean IsDouble( string src, out Double result ) {
